@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class SenarioStepInfo {
+	public int    capterNumber;
+	public int    scriptNumber;
+	public string actorName  = string.Empty;
+
+	public SenarioStepInfo() {
+	}
+
+}
