@@ -49,7 +49,7 @@ namespace UnityEngine
 			isPlaying = clip != null;
 			Console.WriteLine("[Audio] " + name + " play " + (clip == null ? "(none)" : clip.name) + " volume " + volume + (loop ? " loop" : ""));
 		}
-		public void Stop() { if (isPlaying) Console.WriteLine("[Audio] " + name + " stop"); isPlaying = false; }
+		public void Stop() { isPlaying = false; }
 	}
 
 	public enum TextureFormat { RGB24, RGBA32, ARGB32 }
@@ -138,7 +138,7 @@ namespace UnityEngine
 		public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object
 		{
 			AssetBundleRequest r = new AssetBundleRequest();
-			EngineHost.Later(() => { r.asset = LoadAsset(name); r.isDone = true; });
+			EngineHost.Later(() => { r.asset = LoadAsset(name); r.done = true; });
 			return r;
 		}
 	}
@@ -147,7 +147,7 @@ namespace UnityEngine
 
 	public static class Resources
 	{
-		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true }; }
+		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { done = true }; }
 	}
 
 	/// <summary>Saved values, kept in playerprefs.json under Application.persistentDataPath.</summary>
@@ -199,7 +199,8 @@ namespace UnityEngine
 			return url;
 		}
 		public bool isDone { get { return _task.IsCompleted; } }
-		public override bool keepWaiting { get { return !isDone; } }
+		/// <summary>Frames run faster than the network: a coroutine waiting here holds the frame until the answer (30 s at most).</summary>
+		public override bool keepWaiting { get { try { _task.Wait(TimeSpan.FromSeconds(30)); } catch (Exception) { } return !isDone; } }
 		public string error { get { return !isDone ? null : _task.IsFaulted ? _task.Exception.GetBaseException().Message : _task.IsCanceled ? "timeout" : null; } }
 		public byte[] bytes { get { return isDone && error == null ? _task.Result : new byte[0]; } }
 		public string text { get { return Encoding.UTF8.GetString(bytes); } }

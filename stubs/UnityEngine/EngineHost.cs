@@ -269,7 +269,7 @@ namespace UnityEngine
 					IEnumerator top = co.stack.Peek();
 					if (!top.MoveNext()) { co.stack.Pop(); continue; }
 					object cur = top.Current;
-					if (cur is IEnumerator nested) { co.stack.Push(nested); continue; }
+					if (cur is IEnumerator nested && !(cur is CustomYieldInstruction)) { co.stack.Push(nested); continue; }
 					co.wait = cur;
 					if (cur is WaitForSeconds w) co.until = Time.time + w.seconds;
 					return;
@@ -324,7 +324,8 @@ namespace UnityEngine
 	}
 	public class AsyncOperation : YieldInstruction
 	{
-		public bool isDone { get; internal set; }
+		internal bool done;
+		public virtual bool isDone { get { return done; } }
 	}
 }
 
@@ -351,13 +352,13 @@ namespace UnityEngine.SceneManagement
 		public static AsyncOperation LoadSceneAsync(string name, LoadSceneMode mode)
 		{
 			AsyncOperation op = new AsyncOperation();
-			EngineHost.Later(() => { try { EngineHost.Build(name); } finally { op.isDone = true; } });
+			EngineHost.Later(() => { try { EngineHost.Build(name); } finally { op.done = true; } });
 			return op;
 		}
 		public static AsyncOperation UnloadSceneAsync(string name)
 		{
 			AsyncOperation op = new AsyncOperation();
-			EngineHost.Later(() => { EngineHost.Unload(name); op.isDone = true; });
+			EngineHost.Later(() => { EngineHost.Unload(name); op.done = true; });
 			return op;
 		}
 	}

@@ -146,7 +146,7 @@ namespace UnityEngine.Video
 		}
 		void Poll(WWW www)
 		{
-			if (!www.isDone) { EngineHost.Later(() => Poll(www)); return; }
+			if (www.keepWaiting) { EngineHost.Later(() => Poll(www)); return; }
 			int[] size = www.error == null ? FrameSize(www.bytes) : null;
 			if (size == null) { if (errorReceived != null) errorReceived(this, www.error ?? "not a video"); return; }
 			texture = new RenderTexture(size[0], size[1], 0);
@@ -182,7 +182,12 @@ namespace UnityEngine.Networking
 		public MultipartFormDataSection(string data) { sectionData = System.Text.Encoding.UTF8.GetBytes(data); }
 	}
 
-	public class UnityWebRequestAsyncOperation : AsyncOperation { }
+	/// <summary>Frames run faster than the network: asking isDone holds the frame until the answer.</summary>
+	public class UnityWebRequestAsyncOperation : AsyncOperation
+	{
+		internal Task task;
+		public override bool isDone { get { try { task.Wait(TimeSpan.FromSeconds(60)); } catch (Exception) { } return task.IsCompleted; } }
+	}
 
 	/// <summary>Real HTTP with HttpClient. isError is set on a network error or an HTTP status of 400 or more.</summary>
 	public class UnityWebRequest : IDisposable
@@ -209,7 +214,7 @@ namespace UnityEngine.Networking
 		{
 			UnityWebRequestAsyncOperation op = new UnityWebRequestAsyncOperation();
 			Console.WriteLine("[UnityWebRequest] POST " + url);
-			Task.Run(async () =>
+			op.task = Task.Run(async () =>
 			{
 				try
 				{
@@ -221,7 +226,6 @@ namespace UnityEngine.Networking
 					}
 				}
 				catch (Exception e) { isError = true; error = e.GetBaseException().Message; }
-				op.isDone = true;
 			});
 			return op;
 		}
