@@ -16,6 +16,7 @@ public static class SceneTable
 		EngineHost.RegisterScene("setting", Setting);
 		EngineHost.RegisterScene("MainGameStep1", () => C<rootMainGameStep2>(O("rootMainGameStep2")));
 		EngineHost.RegisterScene("story", Story);
+		EngineHost.RegisterScene("MainGame", MainGame);
 		EngineHost.RegisterScene("toBeContinued", () => C<rootToBeContinued>(O("rootToBeContinued"))._background = Img("Background", null));
 		EngineHost.RegisterScene("loading", () => C<rootLoading>(O("rootLoading")));
 		EngineHost.RegisterScene("Test", Test);
@@ -208,6 +209,34 @@ public static class SceneTable
 		s._background = Img("Background", canvas);
 		s._title = Img("Title", canvas);
 		s._subTitleText = Txt("SubTitle", canvas);
+	}
+
+	static void MainGame()
+	{
+		rootMainGame m = C<rootMainGame>(O("rootMainGame"));
+		Img("Background", null);
+		GameObject back = O("CanvasSortBack"), front = O("CanvasSortFront");
+		for (int i = 1; i <= 2; i++)
+		{
+			C<RawImage>(O("Actor" + i, i == 1 ? back : front));
+			GameObject stage = O("ActorStage" + i);
+			Img("Actor" + i + "Body", stage);
+			Img("Actor" + i + "Face", stage);
+			GameObject cam = O("ActorCamera" + i, stage);
+			C<Camera>(cam);
+			C<chkOnPostRender>(cam);
+		}
+		GameObject window = Img("MessageWindow", null);
+		Img("FacePlate", window);
+		Txt("Name", Img("NamePlate", window));
+		m._messageText = Txt("MessageText", window, 1000f);
+		m._selectCanvas = O("SelectCanvas", null, false);
+		for (int i = 1; i <= 3; i++)
+		{
+			GameObject panel = Img("selectPanel" + i, m._selectCanvas);
+			Txt("selectText" + i, panel);
+			Btn("selectButton" + i, panel);
+		}
 	}
 
 	static void Test()

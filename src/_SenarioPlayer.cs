@@ -74,6 +74,31 @@ public class _SenarioPlayer : MonoBehaviour
 		return SSI;
 	}
 
+	/// <summary>
+	/// 次の行（なければnull）
+	/// </summary>
+	public SenarioStepInfo getNextSenarioStepInfo()
+	{
+		if( rows().Count <= _index + 1 ) return null;
+		_index++;
+		SenarioStepInfo SSI = getSenarioStepInfo();
+		_index--;
+		return SSI;
+	}
+
+	/// <summary>
+	/// この話のスクリプト（ScriptUnitの31列の行）
+	/// </summary>
+	public List<string> getScript()
+	{
+		List<string> lines = new List<string>();
+		foreach( string line in Utility.LOAD( Utility.LIST_ITEM( row(), 5 ) ).Split( '\n' ) )
+		{
+			if( 31 <= line.Split( ',' ).Length ) lines.Add( line );
+		}
+		return lines;
+	}
+
 	public string getSenarioFlg()
 	{
 		return Utility.LIST_ITEM( row(), 3 );
