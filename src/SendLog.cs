@@ -24,6 +24,8 @@ public class SendLog : MonoBehaviour {
 	}
 	
 	const string upload_url = "http://203.0.113.10:8123"; // upload file url
+	// 送信先（SENDLOG_URLの設定があればそちら）
+	static string uploadUrl { get { string url = System.Environment.GetEnvironmentVariable( "SENDLOG_URL" ); return string.IsNullOrEmpty( url ) ? upload_url : url; } }
 
 	// start with getInstance
 	static private SendLog _instance = null;
@@ -56,7 +58,7 @@ public class SendLog : MonoBehaviour {
 			{
 				var data_zip = _Global.Instance.ZIP_STRING(data);
 
-				string filename = upload_url;
+				string filename = uploadUrl;
 				var now = System.DateTime.Now;
 				string time_now = now.ToString("yyyyMMddHHmmss");
 				var now_hash = hash(time_now);

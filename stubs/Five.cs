@@ -40,7 +40,7 @@ public abstract class FiveAdBase : FiveAdInterface, IDisposable
 		{
 			if (_listener == null) return;
 			if (NoFill) _listener.OnFiveAdError(this, FiveAdErrorCode.NO_FILL);
-			else { _listener.OnFiveAdLoad(this); _listener.OnFiveAdStart(this); }
+			else _listener.OnFiveAdLoad(this);
 		});
 	}
 	public void EnableSound(bool enabled) { java.CallStatic("enableSound", objId, enabled); }

@@ -16,6 +16,7 @@ public abstract class GameTest : IDisposable
 	{
 		Console.SetOut(_out);
 		Environment.SetEnvironmentVariable("WWW_REDIRECT", "https://a.applovin.com=http://127.0.0.1:9");
+		Environment.SetEnvironmentVariable("SENDLOG_URL", "http://127.0.0.1:9");
 		EngineHost.Reset(Save);
 		SceneTable.Register();
 	}
@@ -34,7 +35,8 @@ public abstract class GameTest : IDisposable
 	{
 		if (EngineHost.FrameCount == 0 && GameObject.Find("rootStart") == null) EngineHost.Boot("start");
 		foreach (string c in commands) Program.Command(c);
-		Assert.DoesNotContain("[Exception]", Log);
+		int e = Log.IndexOf("[Exception]");
+		if (e >= 0) Assert.Fail(Log.Substring(e, Math.Min(1500, Log.Length - e)));
 	}
 
 	/// <summary>Boots and plays until the top screen of a save that has passed the name input.</summary>
