@@ -260,12 +260,17 @@ public class OutsideJobTests : GameTest
 	}
 
 	[Fact]
-	public void ABadAdDescriptionFallsBackToTheAdmobBanner()
+	public void ABadAdDescriptionFallsBackToTheAdmobBannerThenFive()
 	{
 		Environment.SetEnvironmentVariable("WWW_REDIRECT", "https://a.applovin.com=" + _url + "/other");
 		ToTop();
 		Play("key Escape", "wait 0.3");
 		Assert.Contains("banner:AdBannerADMOB", Log);
+		MobileAds.NoFill = true;
+		Play("click No", "key Escape", "wait 0.3");
+		Assert.Contains("banner:AdBannerFIVE", Log);
+		Play("click No");
+		Assert.Contains("five.FiveAdBridge.removeW320H180", Log);
 		Assert.Throws<Exception>(() => new AppLovinNative(null, null, null, 0).xmlParse("<Response><Ad/></Response>"));
 	}
 }
