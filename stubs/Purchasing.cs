@@ -139,19 +139,16 @@ namespace UnityEngine.Purchasing.Security
 	{
 		string productID { get; }
 		DateTime purchaseDate { get; }
-		string transactionID { get; }
 	}
 	public class GooglePlayReceipt : IPurchaseReceipt
 	{
 		public string productID { get; internal set; }
 		public DateTime purchaseDate { get; internal set; }
-		public string transactionID { get; internal set; }
 	}
 	public class AppleInAppPurchaseReceipt : IPurchaseReceipt
 	{
 		public string productID { get; internal set; }
 		public DateTime purchaseDate { get; internal set; }
-		public string transactionID { get; internal set; }
 	}
 
 	public static class GooglePlayTangle { public static byte[] Data() { return new byte[0]; } }
@@ -171,8 +168,8 @@ namespace UnityEngine.Purchasing.Security
 			if (Get("PackageName") != _bundleId) throw new IAPSecurityException("wrong bundle id");
 			if (Get("ProductId").Length == 0) throw new IAPSecurityException("no product");
 			DateTime.TryParse(Get("PurchaseDate"), out DateTime date);
-			if (Get("Store") == "GooglePlay") return new IPurchaseReceipt[] { new GooglePlayReceipt { productID = Get("ProductId"), purchaseDate = date, transactionID = Get("TransactionID") } };
-			if (Get("Store") == "AppleAppStore") return new IPurchaseReceipt[] { new AppleInAppPurchaseReceipt { productID = Get("ProductId"), purchaseDate = date, transactionID = Get("TransactionID") } };
+			if (Get("Store") == "GooglePlay") return new IPurchaseReceipt[] { new GooglePlayReceipt { productID = Get("ProductId"), purchaseDate = date } };
+			if (Get("Store") == "AppleAppStore") return new IPurchaseReceipt[] { new AppleInAppPurchaseReceipt { productID = Get("ProductId"), purchaseDate = date } };
 			throw new IAPSecurityException("unknown store");
 		}
 	}

@@ -43,13 +43,11 @@ namespace UnityEngine
 		public AudioClip clip;
 		public float volume = 1f;
 		public bool loop;
-		public bool isPlaying { get; private set; }
 		public void Play()
 		{
-			isPlaying = clip != null;
 			Console.WriteLine("[Audio] " + name + " play " + (clip == null ? "(none)" : clip.name) + " volume " + volume + (loop ? " loop" : ""));
 		}
-		public void Stop() { isPlaying = false; }
+		public void Stop() { }
 	}
 
 	public enum TextureFormat { RGB24, RGBA32, ARGB32 }
@@ -161,7 +159,6 @@ namespace UnityEngine
 				? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(FilePath))
 				: new Dictionary<string, string>();
 		}
-		public static bool HasKey(string key) { return _values.ContainsKey(key); }
 		public static void SetString(string key, string value) { _values[key] = value; }
 		public static string GetString(string key, string def = "") { return _values.TryGetValue(key, out string v) ? v : def; }
 		public static void SetInt(string key, int value) { _values[key] = value.ToString(); }

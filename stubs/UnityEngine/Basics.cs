@@ -40,10 +40,6 @@ namespace UnityEngine
 		public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
 		public static Color white { get { return new Color(1f, 1f, 1f); } }
 		public static Color black { get { return new Color(0f, 0f, 0f); } }
-		public static bool operator ==(Color x, Color y) { return x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a; }
-		public static bool operator !=(Color x, Color y) { return !(x == y); }
-		public override bool Equals(object o) { return o is Color c && c == this; }
-		public override int GetHashCode() { return r.GetHashCode() ^ g.GetHashCode() ^ b.GetHashCode() ^ a.GetHashCode(); }
 		public override string ToString() { return "RGBA(" + r + ", " + g + ", " + b + ", " + a + ")"; }
 	}
 
@@ -102,7 +98,6 @@ namespace UnityEngine
 		internal static bool _mouseUp;
 		public static Vector3 mousePosition { get; internal set; }
 		public static bool GetKey(KeyCode k) { return _keys.Contains(k); }
-		public static bool GetKeyDown(KeyCode k) { return _keys.Contains(k); }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && _mouseUp; }
 	}
 

@@ -255,10 +255,6 @@ namespace UnityEngine
 			if (!co.done) _routines.Add(co);
 			return co;
 		}
-		internal static void StopCoroutines(MonoBehaviour owner)
-		{
-			foreach (Coroutine co in _routines) if (co.owner == owner) co.done = true;
-		}
 
 		static void Step(Coroutine co)
 		{

@@ -92,7 +92,6 @@ namespace UnityEngine
 		}
 		public T GetComponent<T>() { foreach (Component c in _components) if (c is T t) return t; return default(T); }
 		public Component GetComponent(Type t) { foreach (Component c in _components) if (t.IsInstanceOfType(c)) return c; return null; }
-		public T[] GetComponents<T>() { List<T> l = new List<T>(); foreach (Component c in _components) if (c is T t) l.Add(t); return l.ToArray(); }
 
 		internal void RemoveComponent(Component c)
 		{
@@ -196,7 +195,6 @@ namespace UnityEngine
 		public Transform transform { get { return gameObject.transform; } }
 		public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-		public void SendMessage(string methodName, object value) { gameObject.SendMessage(methodName, value); }
 		internal virtual Component CloneComponent() { return (Component)MemberwiseClone(); }
 	}
 
@@ -209,7 +207,6 @@ namespace UnityEngine
 	{
 		internal bool _awoken, _started;
 		public Coroutine StartCoroutine(IEnumerator routine) { return EngineHost.StartCoroutine(this, routine); }
-		public void StopAllCoroutines() { EngineHost.StopCoroutines(this); }
 	}
 
 	public class Transform : Component
