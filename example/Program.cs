@@ -1,17 +1,17 @@
-// The engine's part: boots scene "start", then reads one command a line from standard input.
+// The engine's part: boots the scene named by the first argument ("start" when there is none), then reads one command a line from standard input.
 using System;
 using System.IO;
 using UnityEngine;
 
 public static class Program
 {
-	public static void Main()
+	public static void Main(string[] args)
 	{
 		Console.OutputEncoding = System.Text.Encoding.UTF8;
 		string save = Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH");
 		EngineHost.Reset(Path.GetFullPath(string.IsNullOrEmpty(save) ? "save" : save));
 		SceneTable.Register();
-		EngineHost.Boot("start");
+		Boot(args);
 		string line;
 		while (!EngineHost.HasQuit && (line = Console.ReadLine()) != null)
 		{
@@ -21,6 +21,12 @@ public static class Program
 			Command(line);
 		}
 		EngineHost.Quit();
+	}
+
+	/// <summary>Boots the scene named by the first argument, "start" when there is none.</summary>
+	public static void Boot(string[] args)
+	{
+		EngineHost.Boot(args.Length > 0 ? args[0] : "start");
 	}
 
 	public static void Command(string line)

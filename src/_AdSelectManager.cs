@@ -25,6 +25,7 @@ public class _AdSelectManager : MonoBehaviour
 
 	private bool _isPlay = false;
 	private _Ad_Interface _banner = null;
+	private _Ad_Interface _interstitial = null;
 	private int _nativeType = 0;
 
 	void Awake()
@@ -44,9 +45,12 @@ public class _AdSelectManager : MonoBehaviour
 	public void openInterstitial( GameObject parent )
 	{
 		if( _isPlay ) return;
+		if( null != _interstitial ) _interstitial.destroyAd();
+		_interstitial = null;
 		_isPlay = true;
+		// 表示した広告は次のインタースティシャルまで残す（FIVEは表示した時点で成功を返す）
 		UnityAction<_Ad_Interface> finish = ( _Ad_Interface ad ) => {
-			ad.destroyAd();
+			_interstitial = ad;
 			_isPlay = false;
 		};
 		new AdInterstitialADMOB( parent, _ADspotID.ADMOBunitIDInterstitial, finish, ( _Ad_Interface admob ) => {

@@ -33,7 +33,7 @@ public abstract class GameTest : IDisposable
 	/// <summary>Boots scene start and plays the commands; fails on any script exception.</summary>
 	protected void Play(params string[] commands)
 	{
-		if (EngineHost.FrameCount == 0 && GameObject.Find("rootStart") == null) EngineHost.Boot("start");
+		if (EngineHost.FrameCount == 0 && GameObject.Find("rootStart") == null) Program.Boot(new string[0]);
 		foreach (string c in commands) Program.Command(c);
 		int e = Log.IndexOf("[Exception]");
 		if (e >= 0) Assert.Fail(Log.Substring(e, Math.Min(1500, Log.Length - e)));

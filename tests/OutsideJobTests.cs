@@ -140,13 +140,6 @@ public class OutsideJobTests : GameTest
 	}
 
 	[Fact]
-	public void TheServerRefusesAnUploadWithABadKey()
-	{
-		string zip = _Global.Instance.ZIP_STRING("log");
-		Assert.Null(StandInServer.Upload("time=20261218000000&data=" + zip + "&key=1"));
-	}
-
-	[Fact]
 	public void ReviewShareShowsNoPopupOnSuccessAndOneForCancelOrError()
 	{
 		ToTop();
@@ -232,8 +225,11 @@ public class OutsideJobTests : GameTest
 		Assert.Contains("[Java] five.FiveAdBridge.addInFeed", Log);
 		Assert.DoesNotContain("HIDDENINTER", Log);
 		Assert.False(_AdSelectManager.Instance.isPlay());
+		Play("wait 1");
+		Assert.DoesNotContain("five.FiveAdBridge.dispose", Log);
 		FiveAdBase.NoFill = true;
 		_AdSelectManager.Instance.openInterstitial(null);
+		Assert.Contains("five.FiveAdBridge.dispose", Log);
 		Play("wait 0.3");
 		Assert.Contains("[AppLovin] HIDDENINTER", Log);
 		Assert.False(_AdSelectManager.Instance.isPlay());

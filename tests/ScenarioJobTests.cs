@@ -74,9 +74,10 @@ public class ScenarioJobTests : GameTest
 		Assert.Equal("一緒に行く", Text("selectText1"));
 		Play("tap 600 300", "wait 0.1");
 		Assert.NotNull(GameObject.Find("SelectCanvas"));
-		Play("click selectButton2", "wait 0.1");
-		Assert.Equal("そっか…また後でね。", Text("MessageText"));
-		Assert.True(_SenarioPlayer.Instance.isSelectedItem(4, 2));
+		Assert.Equal("後で行く", Text("selectText3"));
+		Play("click selectButton3", "wait 0.1");
+		Assert.Equal("じゃあ、教室で待ってるね！", Text("MessageText"));
+		Assert.True(_SenarioPlayer.Instance.isSelectedItem(4, 3));
 		Assert.False(_SenarioPlayer.Instance.isSelectedItem(4, 1));
 
 		Play("tap 600 300", "wait 0.1");

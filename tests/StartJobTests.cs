@@ -217,7 +217,7 @@ public class StartJobTests : GameTest
 	[Fact]
 	public void TestSceneTurnsTheActorAndItsButtonAsksForTest()
 	{
-		EngineHost.Boot("Test");
+		Program.Boot(new[] { "Test" });
 		Play("wait 0.5");
 		Assert.Equal("test", Get<Image>("Actor").sprite.name);
 		Assert.True(GameObject.Find("Actor").transform.localRotation.eulerAngles.z > 10f);

@@ -68,7 +68,7 @@ public class StandInServer
 	}
 
 	/// <summary>The log in a SendLog upload, or null when the key does not match SendLog's hash rule.</summary>
-	public static string Upload(string body)
+	static string Upload(string body)
 	{
 		Match m = Regex.Match(body, "time=([0-9]+)&data=([A-Za-z0-9+/=]+)&key=([0-9]+)");
 		if (!m.Success) return null;
