@@ -13,7 +13,7 @@ public class AdInterstitialADMOB : _Ad_Interface {
 		, UnityAction<_Ad_Interface> success
 		, UnityAction<_Ad_Interface> error) 
 	{
-		AD = new InterstitialAd(_ADspotID.ADMOBunitIDInterstitial);
+		AD = new InterstitialAd(spotId);
 		AD.OnAdClosed += (object sender, EventArgs args) => 
 		{
 			Screen.orientation = ScreenOrientation.LandscapeLeft;

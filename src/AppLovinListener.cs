@@ -11,12 +11,15 @@ public class AppLovinListener : MonoBehaviour {
 	private UnityAction<_Ad_Interface> _videoError;
 	private UnityAction _videoReady;
 	private AppLovinWrapper applovinWrapper;
+	// 報酬が承認された（閉じてもエラーにしない）
+	private bool _approved;
 
 	public void setListener(AppLovinWrapper applovinWrapper, UnityAction<_Ad_Interface> success, UnityAction<_Ad_Interface> error, UnityAction ready) {
 		this.applovinWrapper = applovinWrapper;
 		_videoSuccess = success;
 		_videoError = error;
 		_videoReady = ready;
+		_approved = false;
 	}
 
 	// フルスクリーン動画広告のためのコールバックです。
@@ -27,11 +30,12 @@ public class AppLovinListener : MonoBehaviour {
 
 		if (isReward) {
 			if(ev.Contains("REWARDAPPROVEDINFO")) {
+				_approved = true;
 				_videoSuccess (this.applovinWrapper);
 				return;
 			}
 			// 動画を見たのに進まない
-			if(ev.Contains("HIDDENINTER")) {
+			if(ev.Contains("HIDDENINTER") && !_approved) {
 				_videoError (this.applovinWrapper);
 			}
 			if(ev.Contains("LOADREWARDEDFAILED")) {

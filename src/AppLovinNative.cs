@@ -71,6 +71,10 @@ public class AppLovinNative : _Ad_Interface {
         private System.Collections.IEnumerator _getImageFromURL(GameObject appLovinNativeGameObject, string imageUrl, string actionUrl) {
             using (WWW www = new WWW(imageUrl)) {
                 yield return www;
+                if (!string.IsNullOrEmpty(www.error)) {
+                    _error(parent);
+                    yield break;
+                }
                 Texture2D tex = www.texture;
                 Debug.Log (tex.name);
                 appLovinNativeGameObject.SetActive(true);
@@ -138,8 +142,10 @@ public class AppLovinNative : _Ad_Interface {
                     _success(parent);
                 }
             };
+            bool failed = false;
             VideoPlayer.ErrorEventHandler error = (VideoPlayer source, string message) => {
                 lock (sync) {
+                    failed = true;
                     _error(parent);
                 }
             };
@@ -149,7 +155,7 @@ public class AppLovinNative : _Ad_Interface {
                 video.errorReceived += error;
             }
 
-			video.renderMode = VideoRenderMode.APIOnly;
+			video.renderMode = VideoRenderMode.RenderTexture;
 			video.url = videoUrl;
 			video.audioOutputMode = VideoAudioOutputMode.Direct;
 			// Ad audio on track 0 is muted whenever the game's music volume is zero or below.
@@ -165,15 +171,17 @@ public class AppLovinNative : _Ad_Interface {
 			    video.Prepare();
             }
             // If playback hasn't started within 2 seconds, the handlers are detached and the
-            // player stopped before reporting an error, so a late prepareCompleted can't still
-            // report success.
+            // player stopped before reporting an error (unless errorReceived has reported one),
+            // so a late prepareCompleted can't still report success.
             yield return new WaitForSeconds(2.0f);
             if (!video.isPlaying) {
                 lock (sync) {
                     video.prepareCompleted -= comp;
                     video.errorReceived -= error;
                     video.Stop();
-			        _error(parent);
+                    if (!failed) {
+                        _error(parent);
+                    }
                 }
             }
 			yield return 0;
@@ -232,6 +240,10 @@ public class AppLovinNative : _Ad_Interface {
 	}
     public override void destroyAd() {
         if (null != _AppLovinNativeGameObject) {
+            VideoPlayer video = _AppLovinNativeGameObject.GetComponent<VideoPlayer>();
+            if (null != video && null != video.targetTexture) {
+                video.targetTexture.Release();
+            }
             UnityEngine.Object.Destroy(_AppLovinNativeGameObject);
             _AppLovinNativeGameObject = null;
         }

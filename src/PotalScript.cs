@@ -208,6 +208,7 @@ public class PotalScript : MonoBehaviour
             AndroidJC.CallStatic("sendNotification", second_3d, 0, AppName, notifyString[serifuId3d]);
             AndroidJC.CallStatic("sendNotification", second_1w, 0, AppName, notifyString[serifuIdW1]);
             AndroidJC.CallStatic("sendNotification", second_2w, 0, AppName, notifyString[serifuIdW2]);
+            AndroidJC.Dispose();
         }
     }
 
@@ -217,6 +218,7 @@ public class PotalScript : MonoBehaviour
         if (AndroidJC != null)
         {
             AndroidJC.CallStatic("clearNotification", 0);
+            AndroidJC.Dispose();
         }
     }
 
@@ -294,11 +296,11 @@ public class PotalScript : MonoBehaviour
                 if( !SceneManager.GetSceneByName( _current.name ).isLoaded )
                 {
                     _async = SceneManager.LoadSceneAsync( _current.name, LoadSceneMode.Additive );
-                    _step = 5;
                 }
+                _step = 5;
             }
         }
-        if( _step == 5 &&  _async.isDone )
+        if( _step == 5 && ( _async == null || _async.isDone ) )
         {
             Scene s = SceneManager.GetSceneByName(_current.name );
             SceneManager.SetActiveScene( s );

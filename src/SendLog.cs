@@ -93,6 +93,7 @@ public class SendLog : MonoBehaviour {
 			{
 				result = "SendLog:[success]";
 			}
+			www.Dispose();
 		}
 		
 		Debug.Log ("end-Upload");

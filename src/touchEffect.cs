@@ -27,8 +27,8 @@ public class touchEffect : MonoBehaviour {
             qua.eulerAngles = new Vector3( 0, 0, Random.value * 360.0f );
             transform.localRotation = qua;
 
-            float ResX = Screen.currentResolution.width;
-            float ResY = Screen.currentResolution.height;
+            float ResX = Screen.width;
+            float ResY = Screen.height;
             float STANDW = 1334f;
             float STANDH = 750f;
             float realScaleRateX = (STANDW / ResX);

@@ -252,7 +252,11 @@ public class OutsideJobTests : GameTest
 		Assert.Equal(1280, video.GetComponent<RawImage>().texture.width);
 		Assert.Equal(666.67f, video.GetComponent<RectTransform>().sizeDelta.x, 0.01f);
 		Assert.Equal(375f, video.GetComponent<RectTransform>().sizeDelta.y, 0.01f);
-		Assert.Contains("[Video] play " + _url + "/video.mp4 loop", Log);
+		Assert.Contains("[Video] play " + _url + "/video.mp4 loop into 1280x720", Log);
+		Play("click No", "key Escape", "wait 0.3");
+		Get<AppLovinNative.AppLovinNativeAsync>("_ApplovinNative").getImageFromURL(GameObject.Find("_AppLovinNativeGameObject"), "http://127.0.0.1:9/image.png", _url + "/click");
+		Play("wait 0.3");
+		Assert.Contains("banner:AdBannerADMOB", Log);
 	}
 
 	[Fact]

@@ -17,6 +17,11 @@ public class StartJobTests : GameTest
 		Assert.True(Loaded("start"));
 		Assert.Contains("[Adjust] start", Log);
 		Assert.Contains("[Facebook] ActivateApp", Log);
+
+		PotalScript.Instance.changeScene("start", Color.black, string.Empty, true);
+		Play("wait 2");
+		Assert.False(Loaded("title"));
+		Assert.Null(GameObject.Find("FadePanel"));
 	}
 
 	[Fact]

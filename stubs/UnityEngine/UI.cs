@@ -166,7 +166,8 @@ namespace UnityEngine.Video
 			return null;
 		}
 		static int BE(byte[] d, int at) { return (d[at] << 24) | (d[at + 1] << 16) | (d[at + 2] << 8) | d[at + 3]; }
-		public void Play() { isPlaying = true; Console.WriteLine("[Video] play " + url + (isLooping ? " loop" : "")); }
+		/// <summary>Frames are drawn into targetTexture only in RenderTexture mode (APIOnly draws nowhere).</summary>
+		public void Play() { isPlaying = true; Console.WriteLine("[Video] play " + url + (isLooping ? " loop" : "") + (renderMode == VideoRenderMode.RenderTexture && targetTexture != null ? " into " + targetTexture.width + "x" + targetTexture.height : "")); }
 		public void Stop() { isPlaying = false; }
 	}
 }
