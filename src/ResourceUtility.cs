@@ -41,8 +41,7 @@ public class ResourceUtility : MonoBehaviour
 	{
 		if(null == _assetBundle)
 		{
-			string platform = "none";
-			platform = "Android";
+			string platform = "Android";
 			
 			string assetbundleRoot = Application.streamingAssetsPath + "/AssetBundles/" + platform + "/" + localizeText.assetBundleName;
 			Utility.LOG(assetbundleRoot);
@@ -58,8 +57,8 @@ public class ResourceUtility : MonoBehaviour
 	{
 		Utility.LOG ("LoadResource:" + path);
 		
-		string[] AAAAA =  path.Split ('/');
-		string tgtPath = AAAAA [AAAAA.Length - 1];
+		string[] pathParts =  path.Split ('/');
+		string tgtPath = pathParts [pathParts.Length - 1];
 		
 		if (0 < tgtPath.Length) {
 			return assetBundleInstance().LoadAsset (tgtPath);
@@ -73,8 +72,8 @@ public class ResourceUtility : MonoBehaviour
 	{
 		Utility.LOG ("LoadResourceAsync:" + path);
 
-		string[] AAAAA =  path.Split ('/');
-		string tgtPath = AAAAA [AAAAA.Length - 1];
+		string[] pathParts =  path.Split ('/');
+		string tgtPath = pathParts [pathParts.Length - 1];
 		
 		if (0 < tgtPath.Length) {
 			return assetBundleInstance().LoadAssetAsync<T> (tgtPath);
