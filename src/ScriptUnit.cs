@@ -26,11 +26,11 @@ public class ScriptUnit {
 	public int    hyouka3         = 0;
 	public string face1           = string.Empty;
 	public string clothe1         = string.Empty;
-	public Vector2 positionBody1  = new Vector3(0, 0);
+	public Vector2 positionBody1  = new Vector2(0, 0);
 	public Vector3 posScale1      = new Vector3(1f,1f,1f);
 	public string  face2          = string.Empty;
 	public string  clothe2        = string.Empty;
-	public Vector2 positionBody2  = new Vector3(0, 0);
+	public Vector2 positionBody2  = new Vector2(0, 0);
 	public Vector3 posScale2      = new Vector3(1f,1f,1f);
 	public bool   _isStill        = false;
 	public string bgmSe           = string.Empty;
@@ -60,9 +60,7 @@ public class ScriptUnit {
 		string[] scriptBuf = scriptLine.Split(',');
 		for(int i=0;i<scriptBuf.Length;i++)
 		{
-			string temp = scriptBuf[i];
-			string temp2 = temp.Replace("[R]", "\n");
-			scriptBuf[i] = temp2.Replace("-*-COMMA-*-", ",");
+			scriptBuf[i] = scriptBuf[i].Replace("[R]", "\n").Replace("-*-COMMA-*-", ",");
 		}
 
 		int resultInt = 0;
@@ -135,7 +133,7 @@ public class ScriptUnit {
 	/// <summary>
 	/// カメラ・画面へ反映
 	/// </summary>
-	public void setCurrentScene(GameObject canvas4, GameObject bodyTextGameObject, UnityAction<int, int> jumpCallback, ScriptUnit last)
+	public void setCurrentScene(GameObject selectCanvas, GameObject bodyTextGameObject, UnityAction<int, int> jumpCallback, ScriptUnit last)
 	{
 		_Global G = _Global.Instance;
 		_MyCache C = _MyCache.Instance;
@@ -178,22 +176,21 @@ public class ScriptUnit {
 		Image namePlate = Utility.getChildComponent<Image>(null, "NamePlate");
 		namePlate.enabled = 0 < actorName.Length;
 		
-		if (null != canvas4) {
-			canvas4.SetActive(this._haveSelect);
+		if (null != selectCanvas) {
+			selectCanvas.SetActive(this._haveSelect);
 
 			if(this._haveSelect)
 			{
-				int tmpLineNumber = this._lineNumber;
-				Utility.getChildComponent<Image>(canvas4, "selectPanel1").color = (S.isSelectedItem(tmpLineNumber, 1)) ? ScriptUnit.selectedColor : Color.white;
-				Utility.getChildComponent<Image>(canvas4, "selectPanel2").color = (S.isSelectedItem(tmpLineNumber, 2)) ? ScriptUnit.selectedColor : Color.white;
-				Utility.getChildComponent<Image>(canvas4, "selectPanel3").color = (S.isSelectedItem(tmpLineNumber, 3)) ? ScriptUnit.selectedColor : Color.white;
-				Utility.setChildComponentText(canvas4, "selectText1", this.selectText1);
-				Utility.setChildComponentText(canvas4, "selectText2", this.selectText2);
-				Utility.setChildComponentText(canvas4, "selectText3", this.selectText3);
+				Utility.getChildComponent<Image>(selectCanvas, "selectPanel1").color = (S.isSelectedItem(this._lineNumber, 1)) ? ScriptUnit.selectedColor : Color.white;
+				Utility.getChildComponent<Image>(selectCanvas, "selectPanel2").color = (S.isSelectedItem(this._lineNumber, 2)) ? ScriptUnit.selectedColor : Color.white;
+				Utility.getChildComponent<Image>(selectCanvas, "selectPanel3").color = (S.isSelectedItem(this._lineNumber, 3)) ? ScriptUnit.selectedColor : Color.white;
+				Utility.setChildComponentText(selectCanvas, "selectText1", this.selectText1);
+				Utility.setChildComponentText(selectCanvas, "selectText2", this.selectText2);
+				Utility.setChildComponentText(selectCanvas, "selectText3", this.selectText3);
 
-				Utility.setChildComponentButtonListener(canvas4, "selectButton1", delegate{S.selectItem(tmpLineNumber, 1); jumpCallback(this.selectjumpTo1, this.hyouka1);});
-				Utility.setChildComponentButtonListener(canvas4, "selectButton2", delegate{S.selectItem(tmpLineNumber, 2); jumpCallback(this.selectjumpTo2, this.hyouka2);});
-				Utility.setChildComponentButtonListener(canvas4, "selectButton3", delegate{S.selectItem(tmpLineNumber, 3); jumpCallback(this.selectjumpTo3, this.hyouka3);});
+				Utility.setChildComponentButtonListener(selectCanvas, "selectButton1", delegate{S.selectItem(this._lineNumber, 1); jumpCallback(this.selectjumpTo1, this.hyouka1);});
+				Utility.setChildComponentButtonListener(selectCanvas, "selectButton2", delegate{S.selectItem(this._lineNumber, 2); jumpCallback(this.selectjumpTo2, this.hyouka2);});
+				Utility.setChildComponentButtonListener(selectCanvas, "selectButton3", delegate{S.selectItem(this._lineNumber, 3); jumpCallback(this.selectjumpTo3, this.hyouka3);});
 			}
 		}
 		
@@ -205,8 +202,7 @@ public class ScriptUnit {
 		else if (this.bgmSeEffect.Equals("bgm_finish"))
 			CommonSoundPlayer.Instance.stopBGM();
 		else {
-			string channelRetain = "scriptSE";
-			CommonSoundPlayer.Instance.playSE(this.bgmSe, channelRetain);
+			CommonSoundPlayer.Instance.playSE(this.bgmSe, "scriptSE");
 		}
 		
 		_nowReset = true;
@@ -234,7 +230,7 @@ public class ScriptUnit {
 		int chkNum = 2;
 		string[] faceName  = {face1   , face2   };
 		string[] bodyName  = {clothe1 , clothe2 };
-		Vector2[] bodypos1 = {positionBody1 , positionBody2 };
+		Vector2[] bodyPos = {positionBody1 , positionBody2 };
 		Vector3[] bodyScale = {posScale1 , posScale2};
 
 		if(_nowReset)
@@ -258,7 +254,7 @@ public class ScriptUnit {
 					tatie        = new ActorData();
 					_buf .Add(tgtBody , tatie);
 
-					Vector2 posA = getScreenPos(bodypos1[chkIndex]);
+					Vector2 posA = getScreenPos(bodyPos[chkIndex]);
 
 					tatie.alpha  = 0f;
 					tatie.pos    = posA;
@@ -272,34 +268,34 @@ public class ScriptUnit {
 			}
 		}
 
-		foreach(KeyValuePair<string, ActorData> neh in _buf)
+		foreach(KeyValuePair<string, ActorData> pair in _buf)
 		{
-			ActorData tatie = neh.Value;
+			ActorData tatie = pair.Value;
 			tatie.targetBufIdx = -1;
 			tatie.chkFrame     = false;
 		}
 		
 
 		//カメラに登録する
-		foreach(KeyValuePair<string, ActorData> neh in _buf)
+		foreach(KeyValuePair<string, ActorData> pair in _buf)
 		{
-			ActorData tatie = neh.Value;
-			int vvv = -1;
+			ActorData tatie = pair.Value;
+			int slot = -1;
 			if(bodyName[0].Equals(tatie.bodyName))
-				vvv = 0;
+				slot = 0;
 			if(bodyName[1].Equals(tatie.bodyName))
-				vvv = 1;
+				slot = 1;
 
-			if(0<=vvv)
+			if(0<=slot)
 			{
 				//表示
 				tatie.append = true;
 				
-				Vector2 posB = getScreenPos(bodypos1[vvv]);
+				Vector2 posB = getScreenPos(bodyPos[slot]);
 				//計算
 				tatie.pos.x   += (posB.x - tatie.pos.x)* (this.transSpeed * this.scaleSpeed * deltaRate);
 				tatie.pos.y   += (posB.y - tatie.pos.y)* (this.transSpeed * this.scaleSpeed * deltaRate);
-				tatie.scale += (bodyScale[vvv] - tatie.scale) * (this.transSpeed * this.scaleSpeed * deltaRate);
+				tatie.scale += (bodyScale[slot] - tatie.scale) * (this.transSpeed * this.scaleSpeed * deltaRate);
 
 				if(tatie.cameraRender)
 				{
@@ -325,9 +321,9 @@ public class ScriptUnit {
 		bool[] chkOutMode = {true, false};
 		foreach(bool chkAppend in chkOutMode)
 		{
-			foreach(KeyValuePair<string, ActorData> neh in _buf)
+			foreach(KeyValuePair<string, ActorData> pair in _buf)
 			{
-				ActorData tatie = neh.Value;
+				ActorData tatie = pair.Value;
 				if(chkAppend != tatie.append)
 					continue;
 
@@ -339,13 +335,13 @@ public class ScriptUnit {
 						continue;
 					
 					GameObject tgtObj = chkGameObject[emptyIdx, 2];
-					Image ansssss = tgtObj.GetComponent<Image>();
-					if(null == ansssss)
+					Image bodyImage = tgtObj.GetComponent<Image>();
+					if(null == bodyImage)
 						continue;
-					if(null == ansssss.sprite)
+					if(null == bodyImage.sprite)
 						continue;
 
-					if(tatie.bodyName.Contains(ansssss.sprite.name))
+					if(tatie.bodyName.Contains(bodyImage.sprite.name))
 					{
 						tatie.targetBufIdx = emptyIdx;
 						tatie.chkFrame     = true;
@@ -360,9 +356,9 @@ public class ScriptUnit {
 		}
 		
 		//空いてるところに入れる
-		foreach(KeyValuePair<string, ActorData> neh in _buf)
+		foreach(KeyValuePair<string, ActorData> pair in _buf)
 		{
-			ActorData tatie = neh.Value;
+			ActorData tatie = pair.Value;
 			
 			if(0 <= tatie.targetBufIdx)
 				continue;
@@ -382,17 +378,17 @@ public class ScriptUnit {
 		}
 		
 		//本文の描画
-		foreach(KeyValuePair<string, ActorData> neh in _buf)
+		foreach(KeyValuePair<string, ActorData> pair in _buf)
 		{
-			ActorData tatie = neh.Value;
+			ActorData tatie = pair.Value;
 			if(tatie.targetBufIdx < 0)
 				continue;
 
-			int targetNumer = tatie.targetBufIdx;
+			int targetNumber = tatie.targetBufIdx;
 
-			GameObject actorFaceGO     = chkGameObject[targetNumer, 1];
-			GameObject actorBodyGO     = chkGameObject[targetNumer, 2];
-			GameObject actorCameraGO   = chkGameObject[targetNumer, 3];
+			GameObject actorFaceGO     = chkGameObject[targetNumber, 1];
+			GameObject actorBodyGO     = chkGameObject[targetNumber, 2];
+			GameObject actorCameraGO   = chkGameObject[targetNumber, 3];
 			
 			//画像の決定
 
@@ -412,26 +408,26 @@ public class ScriptUnit {
 		}
 
 		//立ち絵の描画
-		foreach(KeyValuePair<string, ActorData> neh in _buf)
+		foreach(KeyValuePair<string, ActorData> pair in _buf)
 		{
-			ActorData tatie = neh.Value;
+			ActorData tatie = pair.Value;
 			if(tatie.targetBufIdx < 0)
 				continue;
 
-			int targetNumer = tatie.targetBufIdx;
+			int targetNumber = tatie.targetBufIdx;
 			
-			GameObject renderGO        = chkGameObject[targetNumer, 0];
+			GameObject renderGO        = chkGameObject[targetNumber, 0];
 
 			//位置の決定
 			renderGO.transform.localScale      = tatie.scale;
 			renderGO.transform.localPosition   = tatie.pos;
-			RawImage ccc= renderGO.GetComponent<RawImage>();
-			ccc.SetNativeSize();
-			ccc.color= new Color(1f,1f,1f,tatie.alpha);
+			RawImage actorImage= renderGO.GetComponent<RawImage>();
+			actorImage.SetNativeSize();
+			actorImage.color= new Color(1f,1f,1f,tatie.alpha);
 
 			//ソートキャンバス用
 			chkActorList.Add(renderGO);
-			ccc.enabled = tatie.cameraRender;
+			actorImage.enabled = tatie.cameraRender;
 		}
 
 		//表示の奴を消す
