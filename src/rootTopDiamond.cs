@@ -72,18 +72,18 @@ public class rootTopDiamond : MonoBehaviour {
 		CommonSoundPlayer.Instance.playSE("button");
 
 		_Global g = _Global.Instance;
-		string a = g.CURRENT_ACTOR_NAME;
-		int capter = g.GET_CAPTER(a);
-		int step = g.GET_SCRIPT_NUMBER(a);
-		int reachCap = g.GET_REACH_CAPTER(a);
-		int reachStep = g.GET_REACH_SCRIPT_NUMBER(a);
-		bool hoge1 = capter < reachCap;
-		bool hoge2 = capter == reachCap && step <= reachStep;
-		bool hoge3 = a.Length <= 0;
-		bool hoge = hoge1 || hoge2 || hoge3; 
+		string actorName = g.CURRENT_ACTOR_NAME;
+		int capter = g.GET_CAPTER(actorName);
+		int step = g.GET_SCRIPT_NUMBER(actorName);
+		int reachCap = g.GET_REACH_CAPTER(actorName);
+		int reachStep = g.GET_REACH_SCRIPT_NUMBER(actorName);
+		bool replayCapter = capter < reachCap;
+		bool replayStep = capter == reachCap && step <= reachStep;
+		bool noActor = actorName.Length <= 0;
+		bool free = replayCapter || replayStep || noActor; 
 
 		// キャラクター選択もしてないので、回復は出来ません。
-		if (hoge) {
+		if (free) {
 			UI (_PopupUIType4, true);
 			GameObject group = _PopupUIType4.transform.Find("UIroot").Find ("Window").gameObject;
 			Utility.setChildComponentText(group, "Text1", _SenarioPlayer.Instance.getSenarioInfo());
@@ -127,8 +127,8 @@ public class rootTopDiamond : MonoBehaviour {
 
 		// ジェムを加算
 		_Global g = _Global.Instance;
-		int g1 = g.GET_NORMAL_DIAMOND ();
-		g.SET_NORMAL_DIAMOND (g1 + 1);
+		int normalDiamond = g.GET_NORMAL_DIAMOND ();
+		g.SET_NORMAL_DIAMOND (normalDiamond + 1);
 	}
 
 	public void openShaerUI() {
@@ -210,13 +210,13 @@ public class rootTopDiamond : MonoBehaviour {
 	}
 
 	// ダイヤへの同期を毎フレーム実行
-	private void updateDiamod() {
+	private void updateDiamond() {
 		_Global g = _Global.Instance;
 
 		// 日が変わっていたら、ノーマルを5に
 		long currentTimer = Utility.currentTimeSeconds ();
-		long currentDay = (long)(currentTimer / Utility.DAYSEC);
-		long lastDay = (long)(g._normalDiamodTimer / Utility.DAYSEC);
+		long currentDay = currentTimer / Utility.DAYSEC;
+		long lastDay = g._normalDiamodTimer / Utility.DAYSEC;
 		if (lastDay < currentDay) {
 			g.SET_NORMAL_DIAMOND (5);
 			g._normalDiamodTimer = currentTimer;
@@ -252,14 +252,14 @@ public class rootTopDiamond : MonoBehaviour {
 	private int recoverDiamondButtonUpdate() {
 		_Global g = _Global.Instance;
 		int normalCount = g.GET_NORMAL_DIAMOND ();
-		int sorter = 0;
+		int buttonMode = 0;
 
 		// 時間を取得
 		long currentTimer = Utility.currentTimeSeconds ();
 		long subTimer = currentTimer - g._lastMovieTimer;
 		long remainingTimer = Utility.CURE_SEC - subTimer;
-		bool hoge1 = 0 < remainingTimer;
-		bool hoge2 = 3 <= g._moviePlayCountInDay;
+		bool coolTime = 0 < remainingTimer;
+		bool videoLimit = 3 <= g._moviePlayCountInDay;
 
 		// ダイアが５以上あったら、ボタンをかえてただけ
 		// 一日３回動画を見たら、ボタンをかえてただけ
@@ -267,17 +267,17 @@ public class rootTopDiamond : MonoBehaviour {
 		// 見れそうだったら動画モードに
 		// どっちもNGだったら、ダイヤモードで回復させないようにする
 		if (5 <= normalCount) {
-			sorter = 1;
-		} else if (hoge2) {
-			sorter = 1;
-		} else if (hoge1) {
-			sorter = 3;
+			buttonMode = 1;
+		} else if (videoLimit) {
+			buttonMode = 1;
+		} else if (coolTime) {
+			buttonMode = 3;
 		} else {
-			sorter = 2;
+			buttonMode = 2;
 		}
 
 		// ノーマル(グレーボタン)
-		if (sorter == 1) {
+		if (buttonMode == 1) {
 			_frame1Button.SetActive (true);
 			_frame1Text.SetActive (false);
 			Utility.setComponentImage (_frame1Button, _grayDiamondButton);
@@ -289,7 +289,7 @@ public class rootTopDiamond : MonoBehaviour {
 		}
 
 		// 動画 
-		if (sorter == 2) {
+		if (buttonMode == 2) {
 			_frame1Button.SetActive (true);
 			_frame1Text.SetActive (false);
 			Utility.setComponentImage (_frame1Button, _normalDiamondButton);
@@ -302,7 +302,7 @@ public class rootTopDiamond : MonoBehaviour {
 		}
 
 		// タイマー
-		if (sorter == 3) {
+		if (buttonMode == 3) {
 			_frame1Button.SetActive (false);
 			_frame1Text.SetActive (true);
 			long H = (remainingTimer / 3600) % 24;
@@ -314,31 +314,31 @@ public class rootTopDiamond : MonoBehaviour {
 			Utility.getChildComponent<Image> (_PopupUIType3VideoButton, "CureText2").enabled = false;
 			_PopupUIType3VideoButton.GetComponent<Button> ().interactable = false;
 		}
-		return sorter;
+		return buttonMode;
 	}
 
 	// ラッキーダイヤアイテム
 	private void luckyDiamondItemUpdate() {
 
 		// ダイヤ回復関係
-		int diaRtn = recoverDiamondButtonUpdate ();
+		int buttonMode = recoverDiamondButtonUpdate ();
 
 		// 時間を取得
 		_Global g = _Global.Instance;
 		long currentTimer = Utility.currentTimeSeconds ();
 		long subTimer = currentTimer - g._lastLuckyTimer;
 		long remainingTimer = Utility.LUCKY_SEC - subTimer;
-		bool hoge1 = remainingTimer < 0;
-		bool hoge2 = g._luckyCount <= 1;
-		bool hoge4 = g.GET_NORMAL_DIAMOND() <= 2;
-		bool hoge5 = !(diaRtn == 2);
+		bool luckyTime = remainingTimer < 0;
+		bool luckyLeft = g._luckyCount <= 1;
+		bool fewDiamonds = g.GET_NORMAL_DIAMOND() <= 2;
+		bool noVideoButton = !(buttonMode == 2);
 
-		bool hoge6 = g.GET_NORMAL_DIAMOND () <= 4; // 申し訳ありませんだしてるところ
+		bool notFull = g.GET_NORMAL_DIAMOND () <= 4; // 申し訳ありませんだしてるところ
 		int state = 1; // 1 表示しない 2 表示する
-		if (hoge6 && g.GET_CLEAR1_LUCKY_STEP(g.CURRENT_ACTOR_NAME) == 1) {
+		if (notFull && g.GET_CLEAR1_LUCKY_STEP(g.CURRENT_ACTOR_NAME) == 1) {
 			state = 2;
 		}
-		if(hoge1 && hoge2 && hoge4 && hoge5) {
+		if(luckyTime && luckyLeft && fewDiamonds && noVideoButton) {
 			state = 2;
 		}
 
@@ -365,7 +365,7 @@ public class rootTopDiamond : MonoBehaviour {
 	}
 
 	void Start () {
-		updateDiamod ();
+		updateDiamond ();
 		// ダイヤをもらった動画
 		if (PotalScript.Instance.getParam ().IndexOf ("checkStart") != -1) {
 			openPopupUI ();
@@ -374,7 +374,7 @@ public class rootTopDiamond : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		// ダイヤ回復関係
-		updateDiamod ();
+		updateDiamond ();
 		// ラッキーダイヤの更新
 		luckyDiamondItemUpdate ();
 		
