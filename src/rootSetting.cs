@@ -27,7 +27,7 @@ public class rootSetting : MonoBehaviour {
     private SWorker.SocialWorkerResult _SwResult;
     private float _SwTimer = 0;
 
-    void clac( GameObject textbox, GameObject scrollView )
+    void calc( GameObject textbox, GameObject scrollView )
     {
         Text textboxTextComponent = textbox.GetComponent<Text>();
         Transform componentParent = textbox.transform.parent;
@@ -55,9 +55,9 @@ public class rootSetting : MonoBehaviour {
         if( _chkTimer <= 1 )
         {
             _chkTimer += Time.deltaTime;
-            clac( _textFAQ, _scrollViewFAQ );
-            clac( _textKIYAKU, _scrollViewKIYAKU );
-            clac( _textASOBIKATA, _scrollViewASOBIKATA );
+            calc( _textFAQ, _scrollViewFAQ );
+            calc( _textKIYAKU, _scrollViewKIYAKU );
+            calc( _textASOBIKATA, _scrollViewASOBIKATA );
             GetComponent<NameInputCore>().resetInputField();
         }
         if( _checkSwResult == 0x07 )

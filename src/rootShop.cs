@@ -47,7 +47,7 @@ public class rootShop : MonoBehaviour
 		obj.GetComponent<Animator>().SetBool("open", flg);
 	}
 
-	private void clac(GameObject textbox, GameObject scrollView)
+	private void calc(GameObject textbox, GameObject scrollView)
 	{
 		Text text = textbox.GetComponent<Text>();
 		Transform parentTransform = textbox.transform.parent;
@@ -63,7 +63,7 @@ public class rootShop : MonoBehaviour
 	{
 		if (localizeText.langID == 0) {
 			Utility.setComponentText (_textTOKUSYO, Utility.LOAD(localizeText.FILENAME_xlsx_TOKUSYO).Replace(",",string.Empty));
-			clac (_textTOKUSYO, _scrollviewTOKUSYO);
+			calc (_textTOKUSYO, _scrollviewTOKUSYO);
 
 			_tokusyoButton.SetActive (true);
 		}
@@ -97,12 +97,12 @@ public class rootShop : MonoBehaviour
 
 		foreach (var product in catalog.allProducts) {
 
-			var uniObject = Instantiate (_shopUnit).gameObject;
-			uniObject.gameObject.name = "frame_" + product.id;
-			uniObject.transform.SetParent (_content.transform);
-			uniObject.transform.localScale = new Vector3 (1, 1, 1);
+			var unitObject = Instantiate (_shopUnit);
+			unitObject.name = "frame_" + product.id;
+			unitObject.transform.SetParent (_content.transform);
+			unitObject.transform.localScale = new Vector3 (1, 1, 1);
 
-			IAPButton iapButton = Utility.getChildComponent<IAPButton>(uniObject, "Button");
+			IAPButton iapButton = Utility.getChildComponent<IAPButton>(unitObject, "Button");
 			iapButton.productId = product.id;
 			iapButton.onPurchaseComplete.RemoveAllListeners();
 			iapButton.onPurchaseComplete.AddListener( onSuccess );
@@ -110,7 +110,7 @@ public class rootShop : MonoBehaviour
 			iapButton.onPurchaseFailed.AddListener( onFailed );
 
 
-			Button btn = Utility.getChildComponent<Button>( uniObject, "Button" );
+			Button btn = Utility.getChildComponent<Button>( unitObject, "Button" );
 			btn.gameObject.name = product.id;
 			btn.onClick.RemoveAllListeners();
 			btn.onClick.AddListener(() => {
@@ -143,15 +143,14 @@ public class rootShop : MonoBehaviour
 		ProductCatalog catalog = ProductCatalog.LoadDefaultCatalog ();
 		foreach (var item in catalog.allProducts) {
 
-			Product product = null;
-			product = IAPButton.IAPButtonStoreManager.Instance.GetProduct(item.id);
+			Product product = IAPButton.IAPButtonStoreManager.Instance.GetProduct(item.id);
 
 			if (null == product) {
 				continue;
 			}
 
-			GameObject uniObject = GameObject.Find ("frame_" + item.id);
-			if (null != uniObject) {
+			GameObject unitObject = GameObject.Find ("frame_" + item.id);
+			if (null != unitObject) {
 				string titleString = string.Empty;
 				string otokuString = string.Empty;
 				if (titleTextDic.ContainsKey(item.id)) {
@@ -161,23 +160,23 @@ public class rootShop : MonoBehaviour
 					otokuString = otokuTextDic[item.id];
 				}
 
-				Utility.setChildComponentText (uniObject, "title", titleString);
+				Utility.setChildComponentText (unitObject, "title", titleString);
 
 				string priceString = product.metadata.localizedPriceString;
-				Utility.setChildComponentText (uniObject, "price", priceString);
+				Utility.setChildComponentText (unitObject, "price", priceString);
 
-				GameObject tokuObject = uniObject.transform.Find ("otoku").gameObject;
+				GameObject tokuObject = unitObject.transform.Find ("otoku").gameObject;
 				Utility.setChildComponentText (tokuObject, "desc", otokuString);
 				tokuObject.SetActive ((0 < otokuString.Length) );
 			}
 		}
 
 		foreach (var item in catalog.allProducts) {
-			GameObject uniObject = GameObject.Find (item.id);
-			if (null == uniObject) {
+			GameObject buttonObject = GameObject.Find (item.id);
+			if (null == buttonObject) {
 				continue;
 			}
-			Button btn = uniObject.GetComponent<UnityEngine.UI.Button>();
+			Button btn = buttonObject.GetComponent<UnityEngine.UI.Button>();
 			if (null == btn) {
 				continue;
 			}
@@ -326,7 +325,7 @@ public class rootShop : MonoBehaviour
 		if (_chkTimer <= 1.0f) {
 			_chkTimer += Time.deltaTime;
 
-			clac (_textTOKUSYO, _scrollviewTOKUSYO);
+			calc (_textTOKUSYO, _scrollviewTOKUSYO);
 		}
 
 		Utility.setComponentText (_diamond, "×" + _Global.Instance.GET_PURCHASE_DIAMOND ());
