@@ -47,7 +47,7 @@ public class SendLog : MonoBehaviour {
 	{
 		Debug.Log ("start-Upload  " + data.Length);
 		UnityWebRequest www = null;
-		string result = (string)string.Empty;
+		string result = string.Empty;
 		try
 		{
 			if(data.Length < 1)
@@ -58,20 +58,19 @@ public class SendLog : MonoBehaviour {
 			{
 				var data_zip = _Global.Instance.ZIP_STRING(data);
 
-				string filename = uploadUrl;
 				var now = System.DateTime.Now;
 				string time_now = now.ToString("yyyyMMddHHmmss");
 				var now_hash = hash(time_now);
-				int insert_index = (int)((long)now_hash % data_zip.Length);
-				string caleeid  = "CALLER_ID_PLACEHOLDER";
-				string sending_data = data_zip.Insert(insert_index, caleeid);
+				int insert_index = (int)(now_hash % data_zip.Length);
+				string callerId  = "CALLER_ID_PLACEHOLDER";
+				string sending_data = data_zip.Insert(insert_index, callerId);
 				string key_string = hash(sending_data).ToString();
 
 				
 				// コネクト
 				List<IMultipartFormSection> formData = new List<IMultipartFormSection>();
 				formData.Add(new MultipartFormDataSection("time=" + time_now + "&data=" + data_zip + "&key=" + key_string));
-				www = UnityWebRequest.Post(filename, formData);
+				www = UnityWebRequest.Post(uploadUrl, formData);
 				www.timeout = timeout;
 			}
 		}
