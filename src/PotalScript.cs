@@ -11,7 +11,7 @@ using Spine.Unity;
 using com.adjust.sdk;
 
 /// <summary>
-/// Scene Maniagement Script.
+/// Scene Management Script.
 /// </summary>
 public class PotalScript : MonoBehaviour
 {
@@ -183,11 +183,11 @@ public class PotalScript : MonoBehaviour
         bool flg = (_Global.Instance._moviePlayCountInDay <= 2);
 
         string text = Utility.LOAD(localizeText.FILENAME_xlsx_push);
-        string[] textBox = text.Split("\n"[0]);
+        string[] textBox = text.Split('\n');
         List<string> notifyString = new List<string>();
         foreach (string str in textBox)
         {
-            string[] item = str.Split(","[0]);
+            string[] item = str.Split(',');
             string notify = Utility.LIST_ITEM(item, 2);
             if (notify.Length <= 0) continue;
             notifyString.Add(notify);
@@ -241,9 +241,7 @@ public class PotalScript : MonoBehaviour
         {
             if( _newScene.Count <= 0 ) return;
             SceneFlowData sfd = _newScene[0];
-            bool chk1 = sfd.force;
-            bool chk2 = !(_last.Equals(sfd.name));
-            if ( chk1 || chk2 )
+            if ( sfd.force || !_last.Equals(sfd.name) )
             {
                 _step = 1;
             }
@@ -462,9 +460,7 @@ public class PotalScript : MonoBehaviour
 
                 listener(SWorker.SocialWorkerResult.Success);
             };
-			string OnComplete = "FacebookDelegate:OnInitComplete";
-			string logL = string.Format("{0}Called IsLoggedIn='{1}' IsInitialized='{2}'", OnComplete, FB.IsLoggedIn,FB.IsInitialized);
-			Utility.LOG( logL );
+			Utility.LOG( string.Format("FacebookDelegate:OnInitCompleteCalled IsLoggedIn='{0}' IsInitialized='{1}'", FB.IsLoggedIn,FB.IsInitialized) );
             FB.Mobile.ShareDialogMode = ShareDialogMode.NATIVE;
             var contentURL = new Uri(url);
             System.Uri photoURL = null;
