@@ -37,8 +37,8 @@ public class AppLovinNative : _Ad_Interface {
 			string bundle = "package_name=" + localizeText.BUNDLE_ID;
 			string def = "format=nast&size=NATIVE&network=mobile&dnt=0";
 			string os = "android";
-            string ios = "platform=android&model="+model+"&brand=apple&os="+os;
-			string url = host + "?" + sdkKey + "&" + bundle + "&" + def + "&" + ios + "&accept=video&orientation_lock=portrait"; 
+            string device = "platform=android&model="+model+"&brand=apple&os="+os;
+			string url = host + "?" + sdkKey + "&" + bundle + "&" + def + "&" + device + "&accept=video&orientation_lock=portrait"; 
             Debug.Log("applovin _getXML:" + host);
             using (WWW www = new WWW(url)) {
                 yield return www;
@@ -82,8 +82,8 @@ public class AppLovinNative : _Ad_Interface {
                 // Uniform fit into half the screen, keeping the aspect ratio. E.g. a 1080x1920
                 // screen gives 540x960; a 1200x628 image gives sx 0.45 and sy 1.53, so ss is 0.45
                 // and the size is 540x283.
-                float sw = (float)Screen.width * 0.5f;
-                float sh = (float)Screen.height * 0.5f;
+                float sw = Screen.width * 0.5f;
+                float sh = Screen.height * 0.5f;
                 float sx = sw / tex.width;
                 float sy = sh / tex.height;
                 float ss = (sx < sy) ? sx : sy;
@@ -122,8 +122,8 @@ public class AppLovinNative : _Ad_Interface {
                     int height = video.texture.height;
                     video.targetTexture = new RenderTexture(width, height, 0);
 
-                    float sw = (float)Screen.width * 0.5f;
-                    float sh = (float)Screen.height * 0.5f;
+                    float sw = Screen.width * 0.5f;
+                    float sh = Screen.height * 0.5f;
                     float sx = sw / width;
                     float sy = sh / height;
                     float ss = (sx < sy) ? sx : sy;
