@@ -41,10 +41,10 @@ public class localizeText
 	public const string RECOMMEND = "おすすめの恋愛ノベルゲーム";
 	public const string SNS_CANCEL = "シェアをキャンセルしました。";
 	public const string ERROR_SHARE = "[N]でシェアできませんでした。";
-	public const string INSENTIVE_ERROR = "動画を再生できませんでした。\n時間をおいてお試しください。";
-	public const string PURCAHSE_MESSAGE = "ダイヤを[N]個購入しました。[R]ありがとうございます。";
-	public const string PURCAHSE_CANCEL_MESSAGE = "購入をキャンセルしました。";
-	public const string PURCAHSE_ERROR_MESSAGE = "購入できませんでした。";
+	public const string INCENTIVE_ERROR = "動画を再生できませんでした。\n時間をおいてお試しください。";
+	public const string PURCHASE_MESSAGE = "ダイヤを[N]個購入しました。[R]ありがとうございます。";
+	public const string PURCHASE_CANCEL_MESSAGE = "購入をキャンセルしました。";
+	public const string PURCHASE_ERROR_MESSAGE = "購入できませんでした。";
 	public const string SUPPORT_MAIL = "support@example.com";
 	public const string OTOIAWASE = "お問い合わせ";
 	public const string TANMATUJOHO = "端末情報";

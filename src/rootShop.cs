@@ -268,7 +268,7 @@ public class rootShop : MonoBehaviour
 			Plog ("__BUY:SAVE");
 
 			// ダイヤモンドの購入処理
-			string msg = localizeText.PURCAHSE_MESSAGE.Replace("[R]", "\n");
+			string msg = localizeText.PURCHASE_MESSAGE.Replace("[R]", "\n");
 			msg = msg.Replace("[N]", value.ToString());
 			openPopup(msg);
 			Plog ("__BUY:popup");
@@ -312,11 +312,11 @@ public class rootShop : MonoBehaviour
 
 		if (reason == PurchaseFailureReason.UserCancelled || reason == PurchaseFailureReason.PurchasingUnavailable) {
 			Plog ("onFailed:CANCEL");
-			openPopup(localizeText.PURCAHSE_CANCEL_MESSAGE);
+			openPopup(localizeText.PURCHASE_CANCEL_MESSAGE);
 		}
 		else {
 			Plog ("onFailed:ERROR");
-			openPopup(localizeText.PURCAHSE_ERROR_MESSAGE);
+			openPopup(localizeText.PURCHASE_ERROR_MESSAGE);
 		}
 	}
 

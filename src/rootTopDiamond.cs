@@ -203,7 +203,7 @@ public class rootTopDiamond : MonoBehaviour {
 		};
 		UnityAction error = () => {
 			_rootTop._blackPanel.SetActive (false);
-			_rootTop.openPopupMessage(localizeText.INSENTIVE_ERROR);
+			_rootTop.openPopupMessage(localizeText.INCENTIVE_ERROR);
 		};
 		_rootTop._blackPanel.SetActive (true);
 		_AdSelectManager.Instance.openReward(this.gameObject, success, error);

@@ -69,7 +69,7 @@ public class OutsideJobTests : GameTest
 		Assert.True(Get<Button>(Diamond50).interactable);
 		Play("click " + Diamond50, "wait 0.2");
 		Assert.True(Open("Popup"));
-		Assert.Equal(localizeText.PURCAHSE_CANCEL_MESSAGE, Text("PopupText"));
+		Assert.Equal(localizeText.PURCHASE_CANCEL_MESSAGE, Text("PopupText"));
 		Assert.Equal(0, _Global.Instance.GET_PURCHASE_DIAMOND());
 		Play("call rootShop.openTOKUSYO");
 		Assert.True(Open("PopupTOKUSYO"));
@@ -106,7 +106,7 @@ public class OutsideJobTests : GameTest
 		Assert.Contains("Invalid receipt", _Global.Instance.GET_PURCHASE_LOG());
 		store.Decline = true;
 		Play("click " + Diamond50, "wait 0.2");
-		Assert.Equal(localizeText.PURCAHSE_ERROR_MESSAGE, Text("PopupText"));
+		Assert.Equal(localizeText.PURCHASE_ERROR_MESSAGE, Text("PopupText"));
 	}
 
 	[Fact]
@@ -177,7 +177,7 @@ public class OutsideJobTests : GameTest
 		AppLovin.NoFill = true;
 		Play("call rootTopDiamond.callPlayVideo", "wait 0.5");
 		Assert.Equal(3, _Global.Instance.GET_NORMAL_DIAMOND());
-		Assert.Equal(localizeText.INSENTIVE_ERROR, Text("PopupMessageText"));
+		Assert.Equal(localizeText.INCENTIVE_ERROR, Text("PopupMessageText"));
 	}
 
 	[Fact]
