@@ -32,7 +32,7 @@ public class _Global : MonoBehaviour
 	public int _clearFirst = 0;
 	public int _clear1ReviewStep = 0;
 	public int _clearAllReviewStep = 0;
-	public long _normalDiamodTimer = 0;
+	public long _normalDiamondTimer = 0;
 	public long _lastMovieTimer = 0;
 	public long _lastLuckyTimer = 0;
 	public int _moviePlayCountInDay = 0;
@@ -67,7 +67,7 @@ public class _Global : MonoBehaviour
 		_clearFirst = PlayerPrefs.GetInt( "clearFirst", 0 );
 		_clear1ReviewStep = PlayerPrefs.GetInt( "clear1ReviewStep", 0 );
 		_clearAllReviewStep = PlayerPrefs.GetInt( "clearAllReviewStep", 0 );
-		long.TryParse( PlayerPrefs.GetString( "normalDiamodTimer", "0" ), out _normalDiamodTimer );
+		long.TryParse( PlayerPrefs.GetString( "normalDiamodTimer", "0" ), out _normalDiamondTimer );
 		long.TryParse( PlayerPrefs.GetString( "lastMovieTimer", "0" ), out _lastMovieTimer );
 		long.TryParse( PlayerPrefs.GetString( "lastLuckyTimer", "0" ), out _lastLuckyTimer );
 		_moviePlayCountInDay = PlayerPrefs.GetInt( "moviePlayCountInDay", 0 );
@@ -105,7 +105,7 @@ public class _Global : MonoBehaviour
 		PlayerPrefs.SetInt( "clearFirst", _clearFirst );
 		PlayerPrefs.SetInt( "clear1ReviewStep", _clear1ReviewStep );
 		PlayerPrefs.SetInt( "clearAllReviewStep", _clearAllReviewStep );
-		PlayerPrefs.SetString( "normalDiamodTimer", _normalDiamodTimer.ToString() );
+		PlayerPrefs.SetString( "normalDiamodTimer", _normalDiamondTimer.ToString() );
 		PlayerPrefs.SetString( "lastMovieTimer", _lastMovieTimer.ToString() );
 		PlayerPrefs.SetString( "lastLuckyTimer", _lastLuckyTimer.ToString() );
 		PlayerPrefs.SetInt( "moviePlayCountInDay", _moviePlayCountInDay );

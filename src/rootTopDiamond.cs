@@ -216,10 +216,10 @@ public class rootTopDiamond : MonoBehaviour {
 		// 日が変わっていたら、ノーマルを5に
 		long currentTimer = Utility.currentTimeSeconds ();
 		long currentDay = currentTimer / Utility.DAYSEC;
-		long lastDay = g._normalDiamodTimer / Utility.DAYSEC;
+		long lastDay = g._normalDiamondTimer / Utility.DAYSEC;
 		if (lastDay < currentDay) {
 			g.SET_NORMAL_DIAMOND (5);
-			g._normalDiamodTimer = currentTimer;
+			g._normalDiamondTimer = currentTimer;
 			g._moviePlayCountInDay = 0;
 			g._luckyCount = 0;
 		}

@@ -16,7 +16,7 @@ public class ScenarioJobTests : GameTest
 		g.SET_SCRIPT_NUMBER("結衣", step);
 		g.SET_REACH_CAPTER("結衣", reachCapter);
 		g.SET_REACH_SCRIPT_NUMBER("結衣", reachStep);
-		g._normalDiamodTimer = Utility.currentTimeSeconds();
+		g._normalDiamondTimer = Utility.currentTimeSeconds();
 		g.SET_NORMAL_DIAMOND(normal);
 		g.SET_PURCHASE_DIAMOND(premium);
 		g.SAVE(true);

@@ -128,7 +128,7 @@ public class StartJobTests : GameTest
 		Assert.Equal("btn_recover_gray", Get<Image>("frame1Button").sprite.name);
 		Assert.Null(GameObject.Find("MovieCount"));
 
-		_Global.Instance._normalDiamodTimer -= Utility.DAYSEC;
+		_Global.Instance._normalDiamondTimer -= Utility.DAYSEC;
 		Play("wait 0.1");
 		Assert.Equal(5, _Global.Instance.GET_NORMAL_DIAMOND());
 		Assert.Equal(0, _Global.Instance._moviePlayCountInDay);
