@@ -103,7 +103,7 @@ public class rootTop : MonoBehaviour
     /// </summary>
     public void gotoGame()
     {
-        if (_rootTopDiamond.comsumeDiamond()) {
+        if (_rootTopDiamond.consumeDiamond()) {
             PotalScript.Instance.changeScene("MainGameStep1");
             CommonSoundPlayer.Instance.playSE("button", string.Empty);
         }
@@ -116,8 +116,8 @@ public class rootTop : MonoBehaviour
         string nowActorName = _Global.Instance.CURRENT_ACTOR_NAME;
         int nowCapter  = _Global.Instance.GET_CAPTER(nowActorName);
         int nowScriptNumber  = _Global.Instance.GET_SCRIPT_NUMBER(nowActorName );
-        bool _newGameFlg = (nowActorName.Equals(string.Empty) || (nowCapter == 0 && 0 == nowScriptNumber));
-        Utility.setComponentImage(_button2, (_newGameFlg ? _prologue : _continue));
+        bool newGameFlg = (nowActorName.Equals(string.Empty) || (nowCapter == 0 && 0 == nowScriptNumber));
+        Utility.setComponentImage(_button2, (newGameFlg ? _prologue : _continue));
     }
     /// <summary>
     /// キノコの上半身キャラクターの画像を非同期で画像を保持

@@ -162,7 +162,7 @@ public class rootTopDiamond : MonoBehaviour {
 		} );
 	}
 
-	public bool comsumeDiamond() {
+	public bool consumeDiamond() {
 		_Global g = _Global.Instance;
 		// 消費しない
 		if (_consumeFlg == 0) {
