@@ -17,7 +17,6 @@ namespace UnityEngine
 	public struct Vector3
 	{
 		public float x, y, z;
-		public Vector3(float x, float y) { this.x = x; this.y = y; z = 0f; }
 		public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
 		public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
 		public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
@@ -49,7 +48,6 @@ namespace UnityEngine
 		public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
 	}
 
-	public struct Resolution { public int width, height; }
 	public enum ScreenOrientation { Portrait, LandscapeLeft, LandscapeRight, AutoRotation }
 
 	public static class Mathf
@@ -75,7 +73,6 @@ namespace UnityEngine
 	{
 		public static int width { get { return 1334; } }
 		public static int height { get { return 750; } }
-		public static Resolution currentResolution { get { return new Resolution { width = width, height = height }; } }
 		public static ScreenOrientation orientation = ScreenOrientation.LandscapeLeft;
 	}
 
