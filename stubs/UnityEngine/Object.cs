@@ -53,7 +53,6 @@ namespace UnityEngine
 		internal bool _activeSelf = true;
 		internal SceneData _scene;
 		public Transform transform { get; private set; }
-		public GameObject gameObject { get { return this; } }
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name)
